@@ -79,7 +79,7 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents.Presets
             if (Locked)
                 return;
 
-            if (useColoredPreview && Grasshopper.CentralSettings.PreviewMeshEdges)
+            if (useColoredPreview && global::Grasshopper.CentralSettings.PreviewMeshEdges)
             {
                 // Draw Wires
                 double mod = 0.5;

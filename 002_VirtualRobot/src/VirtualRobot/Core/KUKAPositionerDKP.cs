@@ -8,7 +8,7 @@ using System.Drawing;
 
 namespace BRABEVIA.VirtualRobot.Core
 {
-    public class KUKAPositionerDKP
+    public class KUKAPositionerDKP : Positioner
     {
         private static Mesh meshBase = null;
         private static Mesh meshA1 = null;
@@ -32,7 +32,7 @@ namespace BRABEVIA.VirtualRobot.Core
         /// <param name="a1">Axis1 value in Degree</param>
         /// <param name="a2">Axis2 value in Degree</param>
         /// <param name="loadFrame">Load Frame</param>
-        public List<Mesh> ComputePoseFromAxisValues(double a1, double a2, out Plane loadFrame)
+        public override List<Mesh> ComputePoseFromAxisValues(double a1, double a2, out Plane loadFrame)
         {
             Transform xform = Transform.PlaneToPlane(Plane.WorldXY, RootFrame);
 
