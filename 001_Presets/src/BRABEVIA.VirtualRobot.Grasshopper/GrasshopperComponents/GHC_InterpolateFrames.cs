@@ -114,7 +114,7 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents
 
                 // get the index of the closest segment
                 ix = Convert.ToInt32(Math.Floor(_poly.ClosestParameter(pt)));
-                Line ln = _poly.SegmentAt(ix);
+                Line ln = _poly.SegmentAt(Math.Min(ix, _poly.SegmentCount - 1));
 
                 // the parameter of the point 
                 double t = ln.ClosestParameter(pt);
