@@ -194,7 +194,7 @@ namespace BRABEVIA.VirtualRobot.Core
                 // visual.Origin
                 if (visual.Elements("origin").Any() == true)
                 {
-                    visOrigins.Add(xyzToPoint3d(visual.Elements("origin").First().Attribute("xyz").Value) * 1000.0);
+                    visOrigins.Add(xyzToPoint3d(visual.Elements("origin").First().Attribute("xyz").Value));
                 }
                 else
                 {
@@ -235,7 +235,7 @@ namespace BRABEVIA.VirtualRobot.Core
                 // collision.Origin
                 if (collision.Elements("origin").Any() == true)
                 {
-                    colOrigins.Add(xyzToPoint3d(collision.Elements("origin").First().Attribute("xyz").Value) * 1000.0);
+                    colOrigins.Add(xyzToPoint3d(collision.Elements("origin").First().Attribute("xyz").Value));
                 }
                 else
                 {
@@ -369,7 +369,7 @@ namespace BRABEVIA.VirtualRobot.Core
             List<Color> colJ5 = new List<Color> { };
             List<Color> colJ6 = new List<Color> { };
 
-            Plane RobRootFrame = Plane.Unset;
+            Plane RobRootFrame = Plane.WorldXY;
 
             EndEffector EndEff = null;
             
@@ -494,7 +494,7 @@ namespace BRABEVIA.VirtualRobot.Core
             List<GeometryBase> t2 = new List<GeometryBase> { };
             List<Color> c1 = new List<Color> { };
             List<Color> c2 = new List<Color> { };
-            Plane RootFrame = Plane.Unset;
+            Plane RootFrame = Plane.WorldXY;
             Plane AxisFrame = Plane.Unset;
             Vector3d MotionVector = Vector3d.Unset;
             Interval MotionRange = Interval.Unset;
