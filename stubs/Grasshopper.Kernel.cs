@@ -41,7 +41,7 @@ namespace Grasshopper.Kernel.Types
             Value = value;
         }
 
-        public object Value { get; set; }
+        public object Value { get; }
     }
 }
 
@@ -117,7 +117,6 @@ namespace Grasshopper.Kernel
 
     public enum GH_RuntimeMessageLevel
     {
-        Remark,
         Warning,
         Error
     }
@@ -325,7 +324,7 @@ namespace Grasshopper.Kernel
     /// <summary>A component: inputs, outputs and a solution that Grasshopper runs.</summary>
     public abstract class GH_Component : GH_DocumentObject
     {
-        private readonly List<string>[] messages = { new List<string>(), new List<string>(), new List<string>() };
+        private readonly List<string>[] messages = { new List<string>(), new List<string>() };
 
         protected GH_Component(string name, string nickname, string description, string category, string subCategory)
             : base(name, nickname, description, category, subCategory)
