@@ -245,10 +245,7 @@ namespace Grasshopper.Kernel
             {
                 try
                 {
-                    object converted = typeof(T) == typeof(int) && !(item is string)
-                        ? Math.Round(Convert.ToDouble(item, CultureInfo.InvariantCulture))
-                        : item;
-                    value = (T)Convert.ChangeType(converted, typeof(T), CultureInfo.InvariantCulture);
+                    value = (T)Convert.ChangeType(item, typeof(T), CultureInfo.InvariantCulture);
                     return true;
                 }
                 catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
