@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -80,6 +81,21 @@ endsolid square
             return urdfPath;
         }
 
+        // Reads the files as a machine whose decimal separator is a comma.
+        private static T InCommaCulture<T>(Func<T> read)
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                return read();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         private static void AssertSame(Point3d expected, Point3d actual) => Assert.True(expected.DistanceTo(actual) < 1e-6, $"expected {expected}, got {actual}");
 
         private static void AssertSame(BoundingBox expected, GeometryBase actual)
@@ -92,7 +108,12 @@ endsolid square
         public void UrdfImportReadsJointsLinksAndMeshesInMillimetres()
         {
             string urdfPath = WritePackage(RobotUrdf);
-            List<URDF.Joint> joints = URDF.FindJoints(XDocument.Load(urdfPath), urdfPath);
+            List<URDF.Joint> joints;
+            // Another program holds the binary mesh open for reading.
+            using (File.OpenRead(Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(urdfPath)), "meshes", "flange.stl")))
+            {
+                joints = InCommaCulture(() => URDF.FindJoints(XDocument.Load(urdfPath), urdfPath));
+            }
 
             Assert.Equal(new[] { "joint_a1", "joint_a2", "joint_a3", "joint_a4", "joint_a5", "joint_a6" }, joints.Select(j => j.name));
             Assert.Equal("link_6", joints[5].child.name);
@@ -134,7 +155,7 @@ endsolid square
         public void UrdfLinearAxisMovesItsLinkAndRobotRootAlongTheAxis()
         {
             string urdfPath = WritePackage(LinearAxisUrdf);
-            List<LinearAxis> axes = URDF.AssemblyLinearAxis(URDF.FindJoints(XDocument.Load(urdfPath), urdfPath));
+            List<LinearAxis> axes = InCommaCulture(() => URDF.AssemblyLinearAxis(URDF.FindJoints(XDocument.Load(urdfPath), urdfPath)));
             RoboticPlatform platform = new RoboticPlatform(null, null, axes[0], axes[1]);
 
             List<GeometryBase> pose = platform.LinAxis.ComputePoseFromAxisValues(1000, 90, out Plane robRootFrame);
@@ -145,6 +166,19 @@ endsolid square
             AssertSame(new BoundingBox(1000, 0, 500, 1500, 250, 500), pose[1]);
             AssertSame(new Point3d(1000, 0, 500), robRootFrame.Origin);
             AssertSame(new Point3d(Vector3d.YAxis), new Point3d(robRootFrame.XAxis));
+        }
+
+        [Fact]
+        public void AsciiStlReadsWithATrailingBlankLineOrWithoutEndsolid()
+        {
+            string folder = Path.GetDirectoryName(Path.GetDirectoryName(WritePackage(RobotUrdf)));
+            string blankLine = Path.Combine(folder, "meshes", "blank_line.stl");
+            string noEndsolid = Path.Combine(folder, "meshes", "no_endsolid.stl");
+            File.WriteAllText(blankLine, SquareStl + "\n");
+            File.WriteAllText(noEndsolid, SquareStl.Replace("endsolid square\n", ""));
+
+            Assert.Equal(2, ((Mesh)URDF.ImportSTL(blankLine).Single()).Faces.Count);
+            Assert.Equal(2, ((Mesh)URDF.ImportSTL(noEndsolid).Single()).Faces.Count);
         }
 
         [Fact]

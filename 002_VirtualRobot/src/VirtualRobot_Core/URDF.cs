@@ -5,6 +5,7 @@ using System.Text;
 using System.Xml.Linq;
 using System.Drawing;
 using System.IO;
+using System.Globalization;
 using Rhino.Geometry;
 
 
@@ -22,9 +23,9 @@ namespace BRABEVIA.VirtualRobot.Core
         {
             string[] xyzSplit = xyz.Split(' ');
             Point3d point = new Point3d(
-                Convert.ToDouble(xyzSplit[0]),
-                Convert.ToDouble(xyzSplit[1]),
-                Convert.ToDouble(xyzSplit[2]));
+                Convert.ToDouble(xyzSplit[0], CultureInfo.InvariantCulture),
+                Convert.ToDouble(xyzSplit[1], CultureInfo.InvariantCulture),
+                Convert.ToDouble(xyzSplit[2], CultureInfo.InvariantCulture));
             return point;
         }
 
@@ -32,9 +33,9 @@ namespace BRABEVIA.VirtualRobot.Core
         {
             string[] rpySplit = rpy.Split(' ');
             Point3d point = new Point3d(
-                Convert.ToDouble(rpySplit[0]),
-                Convert.ToDouble(rpySplit[1]),
-                Convert.ToDouble(rpySplit[2]));
+                Convert.ToDouble(rpySplit[0], CultureInfo.InvariantCulture),
+                Convert.ToDouble(rpySplit[1], CultureInfo.InvariantCulture),
+                Convert.ToDouble(rpySplit[2], CultureInfo.InvariantCulture));
             return point;
         }
 
@@ -42,9 +43,9 @@ namespace BRABEVIA.VirtualRobot.Core
         {
             string[] xyzSplit = xyz.Split(' ');
             Vector3d vector = new Vector3d(
-                Convert.ToDouble(xyzSplit[0]),
-                Convert.ToDouble(xyzSplit[1]),
-                Convert.ToDouble(xyzSplit[2]));
+                Convert.ToDouble(xyzSplit[0], CultureInfo.InvariantCulture),
+                Convert.ToDouble(xyzSplit[1], CultureInfo.InvariantCulture),
+                Convert.ToDouble(xyzSplit[2], CultureInfo.InvariantCulture));
             return vector;
         }
 
@@ -57,10 +58,10 @@ namespace BRABEVIA.VirtualRobot.Core
         {
             string[] rgbaSplit = rgba.Split(' ');
             Color col = Color.FromArgb(
-                Convert.ToInt32(Math.Round(Convert.ToDouble(rgbaSplit[3]) * 255.0)),
-                Convert.ToInt32(Math.Round(Convert.ToDouble(rgbaSplit[0]) * 255.0)),
-                Convert.ToInt32(Math.Round(Convert.ToDouble(rgbaSplit[1]) * 255.0)),
-                Convert.ToInt32(Math.Round(Convert.ToDouble(rgbaSplit[2]) * 255.0)));
+                Convert.ToInt32(Math.Round(Convert.ToDouble(rgbaSplit[3], CultureInfo.InvariantCulture) * 255.0)),
+                Convert.ToInt32(Math.Round(Convert.ToDouble(rgbaSplit[0], CultureInfo.InvariantCulture) * 255.0)),
+                Convert.ToInt32(Math.Round(Convert.ToDouble(rgbaSplit[1], CultureInfo.InvariantCulture) * 255.0)),
+                Convert.ToInt32(Math.Round(Convert.ToDouble(rgbaSplit[2], CultureInfo.InvariantCulture) * 255.0)));
             return col;
         }
 
@@ -123,7 +124,7 @@ namespace BRABEVIA.VirtualRobot.Core
             bool Binary = true;
             if (File.Exists(fileName))
             {
-                using (var reader = new BinaryReader(File.Open(fileName, FileMode.Open)))
+                using (var reader = new BinaryReader(File.OpenRead(fileName)))
                 {
                     char[] st= System.Text.Encoding.ASCII.GetString(reader.ReadBytes(160)).ToCharArray();
                     string s = new string(st);
@@ -517,8 +518,8 @@ namespace BRABEVIA.VirtualRobot.Core
             AxisFrame.Origin = S1Vis.origin;
             MotionVector = S1Vis.axis;
             MotionRange = new Interval(
-                Convert.ToDouble(S1Vis.limit.Attribute("lower").Value) * 1000.0,
-                Convert.ToDouble(S1Vis.limit.Attribute("upper").Value) * 1000.0);
+                Convert.ToDouble(S1Vis.limit.Attribute("lower").Value, CultureInfo.InvariantCulture) * 1000.0,
+                Convert.ToDouble(S1Vis.limit.Attribute("upper").Value, CultureInfo.InvariantCulture) * 1000.0);
 
             List <LinearAxis> linearAxis = new List<LinearAxis>();
             LinearAxis linearAxisVis = new LinearAxis(RootFrame, AxisFrame, AxisFrame, MotionVector, MotionRange, t1, visMesh, c1, c2);
@@ -551,7 +552,7 @@ namespace BRABEVIA.VirtualRobot.Core
                     do
                     {
                         mesh = ReadAsciiFile(reader, out headerText);
-                        if (mesh != null)
+                        if (mesh != null && mesh.Faces.Count > 0)
                         {
                             STLMesh.Add(mesh);
                             stlNames.Add(headerText);
@@ -590,18 +591,18 @@ namespace BRABEVIA.VirtualRobot.Core
 
                 nextLine = reader.ReadLine();
 
-                while (!(nextLine.Contains("endsolid") || nextLine.Contains("end solid")))
+                while (nextLine != null && !(nextLine.Contains("endsolid") || nextLine.Contains("end solid")))
                 {
                     nextLine = reader.ReadLine();
-                    if (nextLine.Contains("vertex"))
+                    if (nextLine != null && nextLine.Contains("vertex"))
                     {
                         tokens = nextLine.Split(new char[3] { ' ', '\t', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                         if (tokens.Length > 3)
                         {
-                            STLMesh.Vertices.Add(double.Parse(tokens[1]), double.Parse(tokens[2]), double.Parse(tokens[3]));
+                            STLMesh.Vertices.Add(double.Parse(tokens[1], CultureInfo.InvariantCulture), double.Parse(tokens[2], CultureInfo.InvariantCulture), double.Parse(tokens[3], CultureInfo.InvariantCulture));
                         }
                     }
-                    if (nextLine.Contains("endfacet"))
+                    if (nextLine != null && nextLine.Contains("endfacet"))
                     {
                         nTri++;
                     }
@@ -647,7 +648,7 @@ namespace BRABEVIA.VirtualRobot.Core
 
             if (File.Exists(fileName))
             {
-                using (BinaryReader reader = new BinaryReader(File.Open(fileName, FileMode.Open)))
+                using (BinaryReader reader = new BinaryReader(File.OpenRead(fileName)))
                 {
                     header = reader.ReadChars(80);
                     nTri = reader.ReadInt32();

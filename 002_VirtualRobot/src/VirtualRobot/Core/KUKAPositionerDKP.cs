@@ -57,9 +57,9 @@ namespace BRABEVIA.VirtualRobot.Core
         public Plane ComputeLoadFrameFromAxisValues(double a1, double a2)
         {
             Plane _loadFrame = loadFrame;
-            _loadFrame.Transform(Transform.PlaneToPlane(Plane.WorldXY, RootFrame));
             _loadFrame.Rotate(Util.ToRadian(a2), Vector3d.ZAxis, Point3d.Origin);
             _loadFrame.Rotate(Util.ToRadian(a1), Vector3d.XAxis, new Point3d(0, 0, heightA1));
+            _loadFrame.Transform(Transform.PlaneToPlane(Plane.WorldXY, RootFrame));
             return _loadFrame;
         }
         public static readonly List<DisplayMaterial> Materials = new List<DisplayMaterial>
