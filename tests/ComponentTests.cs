@@ -305,6 +305,16 @@ namespace BRABEVIA.VirtualRobot.Tests
             }
 
             AssertSame(expected, Output<Plane>(ForwardKinematics(component, axisValues), "TCP Frame"));
+
+            // A second solution leaves the robot handed on by the first as it was.
+            object first = component.Outputs[0].Data.Single();
+            component.Inputs[0].SetData(Plane.WorldXY);
+            component.ComputeData();
+            GhcRobotForwardKinematics held = new GhcRobotForwardKinematics();
+            held.Input("Robot").SetData(first);
+            held.Input("Axis Values").SetDataList(axisValues);
+            held.ComputeData();
+            AssertSame(expected, Output<Plane>(held, "TCP Frame"));
         }
 
         [Fact]
@@ -343,6 +353,7 @@ namespace BRABEVIA.VirtualRobot.Tests
             Plane expected = new Plane(Frame.PointAt(0, -365, 510), Frame.XAxis + Frame.ZAxis, Frame.ZAxis - Frame.XAxis);
             Assert.Equal(3, dkp.Output("Meshes").Data.Count);
             AssertSame(expected, Output<Plane>(dkp, "Load Frame"));
+            AssertSame(expected, new KUKAPositionerDKP(Frame).ComputeLoadFrameFromAxisValues(90.0, 45.0));
         }
 
         [Fact]
@@ -374,14 +385,29 @@ namespace BRABEVIA.VirtualRobot.Tests
             Assert.DoesNotContain(reopenedPlain.Display.Calls, call => materials.Contains(call.Material));
         }
 
+        // After a robot was posed, an input that is no robot leaves no pose to hand on or draw.
+        private static void AssertNoPoseForAnInputThatIsNoRobot(GH_Component kinematics)
+        {
+            Assert.NotEmpty(kinematics.Output("Pose Geometry").Data);
+            kinematics.Input("Robot").Source = null;
+            kinematics.Input("Robot").SetData(42.0);
+            kinematics.ComputeData();
+            GH_PreviewArgs args = new GH_PreviewArgs();
+            kinematics.DrawViewportWires(args);
+            kinematics.DrawViewportMeshes(args);
+
+            Assert.Contains("Invalid robot", kinematics.RuntimeMessages(GH_RuntimeMessageLevel.Error).Single());
+            Assert.Empty(kinematics.Output("Pose Geometry").Data);
+            Assert.Empty(args.Display.Calls);
+        }
+
         [Fact]
         public void ForwardKinematicsReportsAnInputThatIsNoRobot()
         {
-            GhcRobotForwardKinematics fk = new GhcRobotForwardKinematics();
-            fk.Input("Robot").SetData(42.0);
-            fk.ComputeData();
+            GhcPredefinedRobot_KUKA_KR_10_R1100 robot = new GhcPredefinedRobot_KUKA_KR_10_R1100();
+            robot.ComputeData();
 
-            Assert.Contains("Invalid robot", fk.RuntimeMessages(GH_RuntimeMessageLevel.Error).Single());
+            AssertNoPoseForAnInputThatIsNoRobot(ForwardKinematics(robot));
         }
 
         [Fact]
@@ -403,6 +429,9 @@ namespace BRABEVIA.VirtualRobot.Tests
             Assert.Equal(new double[] { 10, -80, 100, 20, 30, 40 }, axisValues.Select(v => Math.Round(v, 6)));
             Assert.Equal(9, poseCount);
             Assert.Equal("The robot cannot reach the target TCP frame", ik.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Single());
+            ik.Input("Target TCP Frame").Connect(ForwardKinematics(robot).Output("TCP Frame"));
+            ik.ComputeData();
+            AssertNoPoseForAnInputThatIsNoRobot(ik);
         }
     }
 }

@@ -58,6 +58,7 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents.Presets
             DA.GetData("RobRoot Frame", ref robRootFrame);
             DA.GetData("End Effector (Optional)", ref endEffector);
 
+            KUKA_KR_125_2 = KUKA_KR_125_2.Duplicate();
             KUKA_KR_125_2.EndEffector = endEffector;
             KUKA_KR_125_2.RobRootFrame = robRootFrame;
             

@@ -60,6 +60,7 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents.Presets
             DA.GetData("RobRoot Frame", ref robRootFrame);
             DA.GetData("End Effector (Optional)", ref endEffector);
 
+            robot = robot.Duplicate();
             robot.EndEffector = endEffector;
             robot.RobRootFrame = robRootFrame;
 

@@ -102,6 +102,7 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents
             else
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid robot (please check the \"Robot\" input parameter");
+                oPoseGeometry = null;
             }
 
             // Setting outputs

@@ -86,6 +86,7 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents
             else
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid robot (please check the input paramerter Robot");
+                oPoseGeometry = null;
             }
 
             if (oAxisValues != null && oAxisValues.Count > 0 && double.IsNaN(oAxisValues[0]))

@@ -53,6 +53,7 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents.Presets
             DA.GetData("RobRoot Frame", ref robotRootFrame);
             DA.GetData("End Effector (Optional)", ref endEffector);
 
+            KUKA_KR_10_R1100 = KUKA_KR_10_R1100.Duplicate();
             KUKA_KR_10_R1100.EndEffector = endEffector;
             KUKA_KR_10_R1100.RobRootFrame = robotRootFrame;
 

@@ -53,6 +53,7 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents.Presets
             DA.GetData("RobRoot Frame", ref robotRootFrame);
             DA.GetData("End Effector (Optional)", ref endEffector);
 
+            KUKA_KR_30_HA = KUKA_KR_30_HA.Duplicate();
             KUKA_KR_30_HA.EndEffector = endEffector;
             KUKA_KR_30_HA.RobRootFrame = robotRootFrame;
 

@@ -593,6 +593,14 @@ namespace BRABEVIA.VirtualRobot.Core
 
         #region Instance Methods
 
+        /// <summary>
+        /// A copy of this robot that shares its geometry and materials, whose end effector and RobRoot frame are set apart from this one's.
+        /// </summary>
+        public SphericalWrist6AxisRobot Duplicate()
+        {
+            return (SphericalWrist6AxisRobot)MemberwiseClone();
+        }
+
         [Obsolete]
         public List<GeometryBase> ComputePoseFromAxisValues(List<double> axisValues, out Plane tcpFrame)
         {
