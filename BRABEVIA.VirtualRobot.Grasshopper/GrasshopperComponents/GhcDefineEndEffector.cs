@@ -41,8 +41,8 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents
             Plane tcp = Plane.Unset;
             Plane mFrame = Plane.Unset;
             DA.GetDataList("Geometry", geometries);
-            DA.GetData<Plane>("TCP Frame", ref tcp);
-            DA.GetData<Plane>("Mounting Frame", ref mFrame);
+            DA.GetData("TCP Frame", ref tcp);
+            DA.GetData("Mounting Frame", ref mFrame);
             List<GeometryBase> geosAsMesh = new List<GeometryBase>();
             foreach (GeometryBase geo in geometries)
             {

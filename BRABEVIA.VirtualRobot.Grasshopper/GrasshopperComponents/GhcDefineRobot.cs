@@ -66,12 +66,12 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents
             List<GeometryBase> a6VisualModel = new List<GeometryBase>();
             Plane robRootFrame = Plane.Unset;
             EndEffector endEffector = null;
-            DA.GetData<Point3d>("Axis 1 Pivot Point", ref a1Pivot);
-            DA.GetData<Point3d>("Axis 2 Pivot Point", ref a2Pivot);
-            DA.GetData<Point3d>("Axis 3 Pivot Point", ref a3Pivot);
-            DA.GetData<Point3d>("Axis 4 Pivot Point", ref a4Pivot);
-            DA.GetData<Point3d>("Axis 5 Pivot Point", ref a5Pivot);
-            DA.GetData<Point3d>("Axis 6 Pivot Point", ref a6Pivot);
+            DA.GetData("Axis 1 Pivot Point", ref a1Pivot);
+            DA.GetData("Axis 2 Pivot Point", ref a2Pivot);
+            DA.GetData("Axis 3 Pivot Point", ref a3Pivot);
+            DA.GetData("Axis 4 Pivot Point", ref a4Pivot);
+            DA.GetData("Axis 5 Pivot Point", ref a5Pivot);
+            DA.GetData("Axis 6 Pivot Point", ref a6Pivot);
             DA.GetDataList("Base Geometry", a0VisualModel);
             DA.GetDataList("Axis 1 Geometry", a1VisualModel);
             DA.GetDataList("Axis 2 Geometry", a2VisualModel);
@@ -79,10 +79,10 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents
             DA.GetDataList("Axis 4 Geometry", a4VisualModel);
             DA.GetDataList("Axis 5 Geometry", a5VisualModel);
             DA.GetDataList("Axis 6 Geometry", a6VisualModel);
-            DA.GetData<Plane>("RobRoot Frame", ref robRootFrame);
-            DA.GetData<EndEffector>("End Effector", ref endEffector);
+            DA.GetData("RobRoot Frame", ref robRootFrame);
+            DA.GetData("End Effector", ref endEffector);
 
-            SphericalWrist6AxisRobot robot = new SphericalWrist6AxisRobot(a1Pivot, a2Pivot, a3Pivot, a4Pivot, a5Pivot, a6Pivot, a0VisualModel, a1VisualModel, a2VisualModel, a3VisualModel, a4VisualModel, a5VisualModel, a6VisualModel, (List<Color>)null, (List<Color>)null, (List<Color>)null, (List<Color>)null, (List<Color>)null, (List<Color>)null, (List<Color>)null);
+            SphericalWrist6AxisRobot robot = new SphericalWrist6AxisRobot(a1Pivot, a2Pivot, a3Pivot, a4Pivot, a5Pivot, a6Pivot, a0VisualModel, a1VisualModel, a2VisualModel, a3VisualModel, a4VisualModel, a5VisualModel, a6VisualModel);
             robot.RobRootFrame = robRootFrame;
             robot.EndEffector = endEffector;
             DA.SetData("Robot", robot);

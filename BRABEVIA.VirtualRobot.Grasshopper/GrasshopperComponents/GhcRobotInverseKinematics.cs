@@ -76,12 +76,12 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents
             if (iRobot.Value is SphericalWrist6AxisRobot sphericalWrist6AxisRobot) 
             {
                 oAxisValues = sphericalWrist6AxisRobot.ComputeAxisValuesFromTargetTcpFrame(iTargetTcpFrame, iAxisToggles);
-                oPoseGeometry = (iRobot.Value as SphericalWrist6AxisRobot).ComputePoseFromAxisValues(oAxisValues, out _, out oAxisFrames);
+                oPoseGeometry = sphericalWrist6AxisRobot.ComputePoseFromAxisValues(oAxisValues, out _, out oAxisFrames);
             }
             else if (iRobot.Value is NonSphericalWrist6AxisRobot nonSphericalWrist6AxisRobot)
             {
                 oAxisValues = nonSphericalWrist6AxisRobot.ComputeAxisValuesFromTargetTcpFrame(iTargetTcpFrame, iAxisToggles);
-                oPoseGeometry = (iRobot.Value as NonSphericalWrist6AxisRobot).ComputePoseFromAxisValues(oAxisValues, out _);
+                oPoseGeometry = nonSphericalWrist6AxisRobot.ComputePoseFromAxisValues(oAxisValues, out _);
             }
             else
             {
