@@ -58,9 +58,9 @@ namespace BRABEVIA.VirtualRobot.Core
 
             // Material setting
             this.materials = new List<DisplayMaterial>();
-            double trans = 20;
-            foreach (Color col in this.colorBase) this.materials.Add(new DisplayMaterial(col, Color.LightGray, Color.Black, Color.Black, trans, 0));
-            foreach (Color col in this.colorLink) this.materials.Add(new DisplayMaterial(col, Color.LightGray, Color.Black, Color.Black, trans, 0));
+            double shine = 20;
+            foreach (Color col in this.colorBase) this.materials.Add(new DisplayMaterial(col, Color.LightGray, Color.Black, Color.Black, shine, 0));
+            foreach (Color col in this.colorLink) this.materials.Add(new DisplayMaterial(col, Color.LightGray, Color.Black, Color.Black, shine, 0));
         }
         public LinearAxis() { }
 

@@ -552,40 +552,40 @@ namespace BRABEVIA.VirtualRobot.Core
             }
 
             this.materials = new List<DisplayMaterial>();
-            double t = 20.0;
+            double shine = 20.0;
             foreach (Color color in this.colorBase)
             {
-                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, t, 0.0));
+                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, shine, 0.0));
             }
 
             foreach (Color color in this.colorA1)
             {
-                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, t, 0.0));
+                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, shine, 0.0));
             }
 
             foreach (Color color in this.colorA2)
             {
-                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, t, 0.0));
+                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, shine, 0.0));
             }
 
             foreach (Color color in this.colorA3)
             {
-                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, t, 0.0));
+                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, shine, 0.0));
             }
 
             foreach (Color color in this.colorA4)
             {
-                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, t, 0.0));
+                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, shine, 0.0));
             }
 
             foreach (Color color in this.colorA5)
             {
-                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, t, 0.0));
+                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, shine, 0.0));
             }
 
             foreach (Color color in this.colorA6)
             {
-                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, t, 0.0));
+                materials.Add(new DisplayMaterial(color, Color.LightGray, Color.Black, Color.Black, shine, 0.0));
             }
         }
 

@@ -491,10 +491,10 @@ namespace BRABEVIA.VirtualRobot.Core
 
         public static List<LinearAxis> AssemblyLinearAxis(List<Joint> joints)
         {
-            List<GeometryBase> t1 = new List<GeometryBase> { };
-            List<GeometryBase> t2 = new List<GeometryBase> { };
-            List<Color> c1 = new List<Color> { };
-            List<Color> c2 = new List<Color> { };
+            List<GeometryBase> baseVisMesh = new List<GeometryBase> { };
+            List<GeometryBase> baseColMesh = new List<GeometryBase> { };
+            List<Color> baseColor = new List<Color> { };
+            List<Color> linkColor = new List<Color> { };
             Plane RootFrame = Plane.WorldXY;
             Plane AxisFrame = Plane.Unset;
             Vector3d MotionVector = Vector3d.Unset;
@@ -503,27 +503,27 @@ namespace BRABEVIA.VirtualRobot.Core
             List<GeometryBase> colMesh = new List<GeometryBase> { };
 
             // LINK 1
-            Joint S1Vis = joints[0];
-            Link L1Vis = S1Vis.parent;
-            Link L2Vis = S1Vis.child;
-            L2Vis.TransformLink(Transform.Translation(new Vector3d(L2Vis.linkOrigin + S1Vis.origin)));
-            t1 = L1Vis.visMesh;
-            t2 = L1Vis.colMesh;
-            c1 = L1Vis.visColor;
-            visMesh = L2Vis.visMesh;
-            colMesh = L2Vis.colMesh;
-            c2 = L2Vis.visColor;
+            Joint joint = joints[0];
+            Link baseLink = joint.parent;
+            Link axisLink = joint.child;
+            axisLink.TransformLink(Transform.Translation(new Vector3d(axisLink.linkOrigin + joint.origin)));
+            baseVisMesh = baseLink.visMesh;
+            baseColMesh = baseLink.colMesh;
+            baseColor = baseLink.visColor;
+            visMesh = axisLink.visMesh;
+            colMesh = axisLink.colMesh;
+            linkColor = axisLink.visColor;
 
             AxisFrame = Plane.WorldXY;
-            AxisFrame.Origin = S1Vis.origin;
-            MotionVector = S1Vis.axis;
+            AxisFrame.Origin = joint.origin;
+            MotionVector = joint.axis;
             MotionRange = new Interval(
-                Convert.ToDouble(S1Vis.limit.Attribute("lower").Value, CultureInfo.InvariantCulture) * 1000.0,
-                Convert.ToDouble(S1Vis.limit.Attribute("upper").Value, CultureInfo.InvariantCulture) * 1000.0);
+                Convert.ToDouble(joint.limit.Attribute("lower").Value, CultureInfo.InvariantCulture) * 1000.0,
+                Convert.ToDouble(joint.limit.Attribute("upper").Value, CultureInfo.InvariantCulture) * 1000.0);
 
             List <LinearAxis> linearAxis = new List<LinearAxis>();
-            LinearAxis linearAxisVis = new LinearAxis(RootFrame, AxisFrame, AxisFrame, MotionVector, MotionRange, t1, visMesh, c1, c2);
-            LinearAxis linearAxisCol = new LinearAxis(RootFrame, AxisFrame, AxisFrame, MotionVector, MotionRange, t2, colMesh, c1, c2);
+            LinearAxis linearAxisVis = new LinearAxis(RootFrame, AxisFrame, AxisFrame, MotionVector, MotionRange, baseVisMesh, visMesh, baseColor, linkColor);
+            LinearAxis linearAxisCol = new LinearAxis(RootFrame, AxisFrame, AxisFrame, MotionVector, MotionRange, baseColMesh, colMesh, baseColor, linkColor);
             linearAxis.Add(linearAxisVis);
             linearAxis.Add(linearAxisCol);
             linearAxisVis.RootFrame = RootFrame;
@@ -532,7 +532,7 @@ namespace BRABEVIA.VirtualRobot.Core
         }
 
         /// <summary>
-        ///  Read ascii artwork. 1 file can contain multiple meshes
+        ///  Read an ASCII STL file. 1 file can contain multiple meshes
         /// </summary>
         /// <param name="fileName"></param>
         /// <param name="stlNames"></param>
@@ -565,7 +565,7 @@ namespace BRABEVIA.VirtualRobot.Core
         }
 
         /// <summary>
-        /// Read ascii artwork Part. 1 mesh at time.
+        /// Read one solid of an ASCII STL file. 1 mesh at a time.
         /// </summary>
         /// <param name="reader"></param>
         /// <param name="text"></param>
@@ -635,7 +635,7 @@ namespace BRABEVIA.VirtualRobot.Core
         }
 
         /// <summary>
-        ///  Read binary artwork
+        ///  Read a binary STL file
         /// </summary>
         /// <param name="fileName"></param>
         /// <param name="headerText"></param>
@@ -675,7 +675,7 @@ namespace BRABEVIA.VirtualRobot.Core
                         z = reader.ReadSingle();
                         STLMesh.Vertices.Add(x, y, z);
 
-                        short abc = reader.ReadInt16();
+                        short attributeByteCount = reader.ReadInt16();
                     }
 
                     for (int i = 0; i < nTri; i++)

@@ -67,11 +67,11 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents.Presets
 
             Positioner dkp = new KUKAPositionerDKP(rootFrame);
 
-            Plane flange;
-            oMeshes = dkp.ComputePoseFromAxisValues(axisValue1, axisValue2, out flange);
+            Plane loadFrame;
+            oMeshes = dkp.ComputePoseFromAxisValues(axisValue1, axisValue2, out loadFrame);
 
             DA.SetDataList("Meshes", oMeshes);
-            DA.SetData("Load Frame", flange);
+            DA.SetData("Load Frame", loadFrame);
         }
 
         public override void DrawViewportWires(IGH_PreviewArgs args)
