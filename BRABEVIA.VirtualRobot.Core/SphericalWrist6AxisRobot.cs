@@ -54,9 +54,7 @@ namespace BRABEVIA.VirtualRobot.Core
 
         public static double[] ComputeXYZABCFromFrame(Plane frame, int roundingDigitCount = 3)
         {
-            Plane worldXY = Plane.WorldXY;
-
-            Quaternion rotation = Quaternion.Rotation(worldXY, frame);
+            Quaternion rotation = Quaternion.Rotation(Plane.WorldXY, frame);
 
             double angle1 = (180.0 / Math.PI) * Math.Atan2((rotation.B * rotation.C + rotation.A * rotation.D), (0.5 - rotation.C * rotation.C - rotation.D * rotation.D));
             double angle2 = (180.0 / Math.PI) * Math.Asin(2.0 * (rotation.A * rotation.C - rotation.B * rotation.D));

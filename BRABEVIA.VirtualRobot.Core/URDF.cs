@@ -126,8 +126,7 @@ namespace BRABEVIA.VirtualRobot.Core
             {
                 using (var reader = new BinaryReader(File.OpenRead(fileName)))
                 {
-                    char[] st= System.Text.Encoding.ASCII.GetString(reader.ReadBytes(160)).ToCharArray();
-                    string s = new string(st);
+                    string s = Encoding.ASCII.GetString(reader.ReadBytes(160));
 
                     if (s != null && s.Contains("solid ") && s.Contains("outer") && s.Contains("loop"))
                     {
@@ -384,7 +383,6 @@ namespace BRABEVIA.VirtualRobot.Core
 
             //--- LINK 2 ---//
             Joint j1 = joints[1];
-            Link l1a = j1.parent;
             Link l2 = j1.child;
 
             Transform t1 = ExtractJointTransform(j1);
@@ -393,7 +391,6 @@ namespace BRABEVIA.VirtualRobot.Core
 
             //--- LINK 3 ---//
             Joint j2 = joints[2];
-            Link l2a = j2.parent;
             Link l3 = j2.child;
 
             Transform t2 = ExtractJointTransform(j2);
@@ -402,7 +399,6 @@ namespace BRABEVIA.VirtualRobot.Core
 
             //--- LINK 4 ---//
             Joint j3 = joints[3];
-            Link l3a = j3.parent;
             Link l4 = j3.child;
 
             Transform t3 = ExtractJointTransform(j3);
@@ -411,7 +407,6 @@ namespace BRABEVIA.VirtualRobot.Core
 
             //--- LINK 5 ---//
             Joint j4 = joints[4];
-            Link l4a = j4.parent;
             Link l5 = j4.child;
 
             Transform t4 = ExtractJointTransform(j4);
@@ -420,7 +415,6 @@ namespace BRABEVIA.VirtualRobot.Core
 
             //--- LINK 6 ---//
             Joint j5 = joints[5];
-            Link l5a = j5.parent;
             Link l6 = j5.child;
 
             Transform t5 = ExtractJointTransform(j5);
