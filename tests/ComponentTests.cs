@@ -16,7 +16,7 @@ using Xunit;
 
 namespace BRABEVIA.VirtualRobot.Tests
 {
-    /// <summary>Each job through its component, solved and wired as Grasshopper does it.</summary>
+    /// <summary>Each component, solved and wired as Grasshopper does it.</summary>
     public class ComponentTests
     {
         private static readonly Plane Frame = new Plane(new Point3d(500, 250, -100), new Vector3d(0, 1, 0), new Vector3d(-1, 0, 1));
