@@ -74,9 +74,8 @@ namespace BRABEVIA.VirtualRobot.Core
             Plane frame1 = keyFrames[currentKeyFrameIndex];
             Plane frame2 = keyFrames[currentKeyFrameIndex + 1];
             // position interpolation
-            double interpolationFraction =
-                (length - intervalValues[currentKeyFrameIndex])
-                / (intervalValues[currentKeyFrameIndex + 1] - intervalValues[currentKeyFrameIndex]);
+            double intervalLength = intervalValues[currentKeyFrameIndex + 1] - intervalValues[currentKeyFrameIndex];
+            double interpolationFraction = intervalLength > 0 ? (length - intervalValues[currentKeyFrameIndex]) / intervalLength : 0;
             Vector3d rotationVector = Util.ComputeRotationVector(frame1, frame2);
             Plane pl = frame1;
             pl.Rotate(rotationVector.Length * interpolationFraction, rotationVector);

@@ -297,10 +297,10 @@ namespace BRABEVIA.VirtualRobot.Core
 
                 // Origin
 
-                string xyz = joint.Element("origin").Attribute("xyz").Value;
+                string xyz = (string)joint.Element("origin")?.Attribute("xyz") ?? "0 0 0";
                 returnedJoint.origin = xyzToPoint3d(xyz) * 1000.0;
 
-                string rpy = joint.Element("origin").Attribute("rpy").Value;
+                string rpy = (string)joint.Element("origin")?.Attribute("rpy") ?? "0 0 0";
                 returnedJoint.rpy = rpyToPoint3d(rpy);
 
                 // Parent, Child
@@ -644,7 +644,7 @@ namespace BRABEVIA.VirtualRobot.Core
             {
                 using (BinaryReader reader = new BinaryReader(File.OpenRead(fileName)))
                 {
-                    header = reader.ReadChars(80);
+                    header = Encoding.UTF8.GetChars(reader.ReadBytes(80));
                     nTri = reader.ReadInt32();
 
                     for (int i = 0; i < nTri; i++)

@@ -259,8 +259,8 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents
             }
 
             // Compute normalized dist within interval
-            double intervalDist = (length - intervalValues[currentKeyFrameIndex]) /
-                (intervalValues[currentKeyFrameIndex + 1] - intervalValues[currentKeyFrameIndex]);
+            double intervalLength = intervalValues[currentKeyFrameIndex + 1] - intervalValues[currentKeyFrameIndex];
+            double intervalDist = intervalLength > 0 ? (length - intervalValues[currentKeyFrameIndex]) / intervalLength : 0.0;
 
             // Interpolate frames to compute the final frame
             Plane frame1;
