@@ -48,7 +48,7 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents
             {
                 if(geo.GetType() == typeof(Brep))
                 {
-                    geosAsMesh.AddRange(Mesh.CreateFromBrep(geo as Brep, MeshingParameters.FastRenderMesh));
+                    geosAsMesh.AddRange(Mesh.CreateFromBrep(geo as Brep, MeshingParameters.FastRenderMesh) ?? new Mesh[0]);
                 }
                 else
                 {

@@ -80,19 +80,19 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents
             Plane frame = Plane.Unset;
             int ix;
 
+            // create list of points
+            _poly = new Polyline();
+
+            // compute the total length of all frames
+            foreach (var fr in frames)
+                _poly.Add(fr.Origin);
+            _len = _poly.Length;
+
             // reset
             if (reset)
             {
                 _inc = length;
-                _len = 0;
-                // create list of points
-                _poly = new Polyline();
                 frame = frames[0];
-
-                // compute the total length of all frames
-                foreach (var fr in frames)
-                    _poly.Add(fr.Origin);
-                _len = _poly.Length;
             }
             else
             {

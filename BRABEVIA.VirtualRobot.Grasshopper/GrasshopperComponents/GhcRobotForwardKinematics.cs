@@ -78,6 +78,7 @@ namespace BRABEVIA.VirtualRobot.Grasshopper.GrasshopperComponents
             {
                 if (double.IsNaN(axisValue))
                 {
+                    oPoseGeometry = null;
                     return;
                 }
             }
